@@ -5,7 +5,6 @@ namespace ULUploader
     using System.Windows.Forms;
     using System.Runtime.InteropServices;
     using System.IO;
-    using KWSClasses.Access;
     using KWSClasses.Logging;
     using DALNELIO.CLTSAccessor;
     using DALNELIO.Common;
