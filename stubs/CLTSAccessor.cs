@@ -108,25 +108,26 @@ namespace DALNELIO.CLTSAccessor
 
         public int GetDirectories(string strPath, ref string[] dirs)
         {
-            string[] found = null;
-            bool bDone = Run(() =>
-            {
-                found = Directory.GetDirectories(ToLocal(strPath)).Select(d => strPath.Length == 0 ? Path.GetFileName(d) : strPath + "\\" + Path.GetFileName(d)).ToArray();
-                return true;
-            });
-            dirs = found;
-            return bDone ? 0 : 1;
+            return List(strPath, Directory.GetDirectories, name => strPath.Length == 0 ? name : strPath + "\\" + name, ref dirs);
         }
 
         public int GetFiles(string strPath, ref string[] files)
         {
+            return List(strPath, Directory.GetFiles, name => name, ref files);
+        }
+
+        /// <summary>
+        /// Lists the library folder with list and gives each entry's name through toResult; 0 on success.
+        /// </summary>
+        private int List(string strPath, Func<string, string[]> list, Func<string, string> toResult, ref string[] result)
+        {
             string[] found = null;
             bool bDone = Run(() =>
             {
-                found = Directory.GetFiles(ToLocal(strPath)).Select(Path.GetFileName).ToArray();
+                found = list(ToLocal(strPath)).Select(p => toResult(Path.GetFileName(p))).ToArray();
                 return true;
             });
-            files = found;
+            result = found;
             return bDone ? 0 : 1;
         }
 
