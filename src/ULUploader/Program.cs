@@ -183,7 +183,7 @@ namespace ULUploader
 
             if (!_ULAccessor.DeleteFile(ulPath))
             {
-                errorMsg = FormatErrorMessage(errorMsg);
+                errorMsg = FormatErrorMessage("Failed to delete file " + Path.GetFileName(ulPath) + ".");
             }
         }
 

@@ -91,7 +91,7 @@ namespace ULUploader
 			// systems. A missing value reads as 0.
 			int nMajorVersion = int.Parse(string.Format("{0}", Microsoft.Win32.Registry.GetValue("HKEY_LOCAL_MACHINE\\SOFTWARE\\Microsoft\\Windows NT\\CurrentVersion", "CurrentMajorVersionNumber", "0")));
 			int nMinorVersion = int.Parse(string.Format("{0}", Microsoft.Win32.Registry.GetValue("HKEY_LOCAL_MACHINE\\SOFTWARE\\Microsoft\\Windows NT\\CurrentVersion", "CurrentMinorVersionNumber", "0")));
-			string sFull = string.Format("{0}.{0}", nMajorVersion, nMinorVersion);
+			string sFull = string.Format("{0}.{1}", nMajorVersion, nMinorVersion);
 			// A result of "0.0" means the numeric version values were not found, so the code falls
 			// back to the string value CurrentVersion.
 			if (sFull.Equals("0.0", StringComparison.OrdinalIgnoreCase))
