@@ -240,10 +240,10 @@ namespace ULUploader
             string errorDetail = null;
             _ULAccessor.GetErrorMsg(ref errorCode, ref errorDetail);
             // Server detail is shown only when both the code and the detail are present.
-            string userIdError = (String.IsNullOrEmpty(errorCode) || String.IsNullOrEmpty(errorDetail)) ? "NO server error message." : String.Format("- {0} : {1}", errorCode, errorDetail);
+            string serverError = (String.IsNullOrEmpty(errorCode) || String.IsNullOrEmpty(errorDetail)) ? "NO server error message." : String.Format("- {0} : {1}", errorCode, errorDetail);
 
             // The message is wrapped in newlines so it stands on its own line in the status text.
-            return String.Format("{0}ERROR: {1} {2}{0} ", Environment.NewLine, message, userIdError);
+            return String.Format("{0}ERROR: {1} {2}{0} ", Environment.NewLine, message, serverError);
         }
 
         private void postULErr(string message)
