@@ -59,8 +59,7 @@ namespace ULUploader
 
         public object[] GetDirectories(object objDir)
         {
-            object [] dirs = ((DirectoryInfo)objDir).GetDirectories();
-            return dirs;
+            return ((DirectoryInfo)objDir).GetDirectories();
         }
 
         /// <summary>
@@ -105,10 +104,8 @@ namespace ULUploader
         {
             string strPath = (string) objDir;
 
-            object [] dirs = _ulh.GetDirectories(strPath);
-
             // The result is null when the library call fails.
-            return dirs;
+            return _ulh.GetDirectories(strPath);
         }
 
         public string GetPath(object objDir)
