@@ -5,7 +5,7 @@ namespace KWSClasses.Logging
     using System.Threading;
 
     /// <summary>
-    /// Appends one line a message to a file, making its folder when it is missing.
+    /// Appends each message to a file as one line, making its folder when it is missing.
     /// </summary>
     public class FileLogger : Logger
     {
